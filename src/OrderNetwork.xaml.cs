@@ -160,7 +160,7 @@ namespace WPFExcelReport
         /// </summary>
         private void btnQuery_Click(object sender, EventArgs e)
         {
-
+            Window_Loaded(sender, null);
         }
 
         /// <summary>
