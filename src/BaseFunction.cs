@@ -55,20 +55,17 @@ namespace WPFExcelReport
 
         /// <summary>
         /// 将dtSource的数据导入dsTarget: appended to the table of the same name
-        /// (its column types may differ from one query to the next), or added as a new table.
+        /// (its column types may differ from one query to the next), made from dtSource where there is none.
         /// </summary>
         public DataSet ImportDataTable(DataSet dsTarget, DataTable dtSource)
         {
-            if (dsTarget.Tables.Contains(dtSource.TableName))
+            if (!dsTarget.Tables.Contains(dtSource.TableName))
             {
-                foreach (DataRow dw in dtSource.Rows)
-                {
-                    dsTarget.Tables[dtSource.TableName].ImportRow(dw);
-                }
+                dsTarget.Tables.Add(dtSource.Clone());
             }
-            else
+            foreach (DataRow dw in dtSource.Rows)
             {
-                dsTarget.Tables.Add(dtSource.Copy());
+                dsTarget.Tables[dtSource.TableName].ImportRow(dw);
             }
             return dsTarget;
         }
