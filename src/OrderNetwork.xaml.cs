@@ -86,8 +86,8 @@ namespace WPFExcelReport
                 {
                     //返回的数据转码
                     dsResult.Tables[0].TableName = "VKPOS";
-                    // Every cell, numeric columns included, goes through the text re-decode below,
-                    // so each value is stored back as a string.
+                    // Every cell, numeric columns included, goes through the text re-decode below;
+                    // a numeric column converts the decoded text back to its own type.
                     foreach (DataRow dw in dsResult.Tables["VKPOS"].Rows)
                     {
                         foreach (DataColumn dc in dsResult.Tables["VKPOS"].Columns)
